@@ -1,0 +1,11 @@
+namespace AlarmPreview.IdsDbService.Model
+{
+    /// <summary>
+    /// Stored camera row; CameraId is the key by convention.
+    /// </summary>
+    public class Camera
+    {
+        public int CameraId { get; set; }
+        public string CameraName { get; set; }
+    }
+}
