@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using Rallano.IDS;
 using VideoOS.Platform;
 using VideoOS.Platform.Client;
-using Image = VideoOS.Platform.Data.Image;
 
 namespace AlarmPreview
 {

@@ -1,6 +1,6 @@
 namespace AlarmPreview.IdsDbService
 {
-    using AlarmPreview.IdsDbService.Model;
+    using Rallano.IDS.Models.DbEntities;
     using System.Data.Entity;
 
     /// <summary>

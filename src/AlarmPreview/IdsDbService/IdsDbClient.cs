@@ -5,7 +5,7 @@ namespace AlarmPreview.IdsDbService
     using System.Data.SqlClient;
     using System.Linq;
     using NLog;
-    using AlarmPreview.IdsDbService.Model;
+    using Rallano.IDS.Models.DbEntities;
 
     /// <summary>
     /// Each call opens and closes its own DetectionContext, so no change tracking is kept between

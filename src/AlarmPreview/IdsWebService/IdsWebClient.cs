@@ -8,7 +8,7 @@ namespace AlarmPreview.IdsWebService
     using NLog;
     using Newtonsoft.Json;
     using AlarmPreview.Interfaces;
-    using Rallano.IDS.IdsWebService.Model;
+    using Rallano.IDS.Models.WebService;
     using System.Windows;
     using System.Threading;
     using System.Threading.Tasks;

@@ -1,6 +1,6 @@
 namespace AlarmPreview.Interfaces
 {
-    using AlarmPreview.IdsDbService.Model;
+    using Rallano.IDS.Models.DbEntities;
     using System.Collections;
     using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 namespace AlarmPreview.Interfaces
 {
-    using Rallano.IDS.IdsWebService.Model;
+    using Rallano.IDS.Models.WebService;
     using System;
     using System.Collections.Generic;
 

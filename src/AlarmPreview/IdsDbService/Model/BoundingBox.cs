@@ -1,4 +1,4 @@
-namespace AlarmPreview.IdsDbService.Model
+namespace Rallano.IDS.Models.DbEntities
 {
     /// <summary>
     /// Stored row for a detection box; BoundingBoxId is its key by convention.

@@ -1,4 +1,4 @@
-namespace AlarmPreview.IdsDbService.Model
+namespace Rallano.IDS.Models.DbEntities
 {
     using System;
 

@@ -1,6 +1,5 @@
 using Rallano.IDS.Controls.Shared;
 using Rallano.IDS.Models;
-using Rallano.IDS.Renderer;
 using System;
 
 namespace Rallano.IDS.SettingsManagement

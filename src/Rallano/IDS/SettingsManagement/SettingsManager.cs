@@ -4,7 +4,6 @@ using Rallano.IDS.Controls.OccupancyCounting;
 using Rallano.IDS.Controls.Shared;
 using Rallano.IDS.IdsDbService;
 using Rallano.IDS.Models;
-using Rallano.IDS.Renderer;
 using Rallano.IDS.SettingsManagement;
 using Rallano.IDS.SettingsManagement.IntrusionDetection;
 using Rallano.IDS.SettingsManagement.OccupancyCounting;

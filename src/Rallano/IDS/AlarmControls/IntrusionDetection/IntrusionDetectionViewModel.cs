@@ -11,6 +11,7 @@ using Rallano.IDS.ViewModels.Shared;
 using System.Collections.Generic;
 using System.Windows;
 using Rallano.IDS.Models.DbEntities;
+using IdsCameraConfig = Rallano.IDS.Models.DbEntities.IdsCameraConfig;
 using Rallano.IDS.ViewModels.Bases;
 
 namespace Rallano.IDS.AlarmControls.IntrusionDetection
@@ -22,7 +23,7 @@ namespace Rallano.IDS.AlarmControls.IntrusionDetection
     public class IntrusionDetectionViewModel : TabViewModelBase
     {
         public IntrusionDetectionViewModel() : 
-            base(new IntrusionDetectionService(), isOccupancyCounting: false, CategoryEnum.IDS)
+            base(new IntrusionDetectionService(), useHeatmap: false, CategoryEnum.IDS)
         {
             Id = Guid.NewGuid();
             Name = "Intrusion Detection";
@@ -55,7 +56,7 @@ namespace Rallano.IDS.AlarmControls.IntrusionDetection
         protected override ConfigurableCameraViewModelBase CreateConfigurableCameraViewModel(CameraItem camera, VideoOS.Platform.Item sdkCameraItem)
         {
             camera.Category = "ids";
-            return new ConfigurableIdsCameraVM(camera)
+            return new ConfigurableIdsCameraVM(camera, (IntrusionDetectionService)_service)
             {
                 IsActive = SettingsManager.IdsSettings[camera.Id].IsActive,
                 IsRtspAvailable = false,

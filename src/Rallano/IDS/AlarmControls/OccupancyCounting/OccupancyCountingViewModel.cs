@@ -13,6 +13,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using Rallano.IDS.Models.DbEntities;
+using OcsCameraConfig = Rallano.IDS.Models.DbEntities.OcsCameraConfig;
 using Rallano.IDS.ViewModels.Bases;
 
 namespace Rallano.IDS.AlarmControls.OccupancyCounting
@@ -24,7 +25,7 @@ namespace Rallano.IDS.AlarmControls.OccupancyCounting
     public class OccupancyCountingViewModel : TabViewModelBase
     {
         public OccupancyCountingViewModel()
-            : base(new OccupancyCountingService(), isOccupancyCounting: true, CategoryEnum.OCS)
+            : base(new OccupancyCountingService(), useHeatmap: true, CategoryEnum.OCS)
         {
             Id = Guid.NewGuid();
             Name = "Occupancy Counting";
@@ -68,7 +69,7 @@ namespace Rallano.IDS.AlarmControls.OccupancyCounting
         protected override ConfigurableCameraViewModelBase CreateConfigurableCameraViewModel(CameraItem camera, VideoOS.Platform.Item sdkCameraItem)
         {
             camera.Category = "ocs";
-            return new ConfigurableOcsCameraVM(camera)
+            return new ConfigurableOcsCameraVM(camera, (OccupancyCountingService)_service)
             {
                 IsActive = SettingsManager.OcsSettings[camera.Id].IsActive,
                 IsRtspAvailable = false,

@@ -4,13 +4,11 @@ namespace Rallano.IDS.Controls.Shared {
 	using System.ComponentModel;
 	using System.Runtime.CompilerServices;
 
-	using Rallano.IDS.Ape;
 	using Rallano.IDS.Common;
 	using Rallano.IDS.Models;
 	using Rallano.IDS.Interfaces;
 	using Rallano.IDS.Models.DTOs.Api;
 	using Rallano.IDS.Plugin;
-	using Rallano.IDS.Rtsp;
 	using Rallano.IDS.ConnectionManagement;
 	using Rallano.IDS.AlarmManagement;
 

@@ -1,4 +1,4 @@
-namespace Rallano.IDS.IdsWebService.Model
+namespace Rallano.IDS.Models.WebService
 {
     using Newtonsoft.Json;
 

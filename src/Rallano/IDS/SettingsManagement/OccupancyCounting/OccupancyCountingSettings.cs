@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Rallano.IDS.IdsDbService;
 using Rallano.IDS.Models;
 using Rallano.IDS.Models.DbEntities;
-using Rallano.IDS.Renderer;
 using System;
 using System.Collections.Generic;
 using VideoOS.Platform;

@@ -2,9 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Rallano.IDS.SettingsManagement.IntrusionDetection;
-using Rallano.IDS.Settings;
 using Rallano.IDS.ViewModels.Bases;
-using Rallano.IDS.ViewModels.Shared.Commands;
 using Rallano.IDS.Common;
 using Rallano.IDS.SettingsManagement;
 

@@ -3,8 +3,6 @@ using Rallano.IDS.ViewModels.Bases;
 using System;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using Rallano.IDS.Settings;
-using Rallano.IDS.ViewModels.Shared.Commands;
 using Rallano.IDS.Common;
 
 namespace Rallano.IDS.ViewModels.OccupancyCounting
