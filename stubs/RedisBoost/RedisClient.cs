@@ -31,7 +31,7 @@ namespace RedisBoost
         public Task SetAsync(string key, string value) => _connection.GetDatabase().StringSetAsync(key, value);
 
         public Task<long> PublishAsync(string channel, string message) =>
-            _connection.GetSubscriber().PublishAsync(channel, message);
+            _connection.GetSubscriber().PublishAsync(RedisChannel.Literal(channel), message);
 
         /// <summary>Lets the commands already sent complete, then closes the connection.</summary>
         public void Dispose() => _connection.Dispose();

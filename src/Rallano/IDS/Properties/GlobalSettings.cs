@@ -5,7 +5,7 @@ namespace Rallano.IDS
     /// <summary>
     /// User settings of the options panel: the ONVIF bridge that serves the cameras' RTSP streams.
     /// </summary>
-    public sealed class GlobalSettings : ApplicationSettingsBase
+    public sealed class GlobalSettings : UserSettingsBase
     {
         public static GlobalSettings Default { get; } = (GlobalSettings)Synchronized(new GlobalSettings());
 

@@ -5,7 +5,7 @@ namespace Rallano.IDS
     /// <summary>
     /// User settings of the intrusion detection tab: where its Redis server and analytics backend are.
     /// </summary>
-    public sealed class IdsSettings : ApplicationSettingsBase
+    public sealed class IdsSettings : UserSettingsBase
     {
         public static IdsSettings Default { get; } = (IdsSettings)Synchronized(new IdsSettings());
 

@@ -6,7 +6,7 @@ namespace Rallano.IDS
     /// User settings of the occupancy counting tab: where its Redis server and analytics backend are, and
     /// its alarm thresholds.
     /// </summary>
-    public sealed class OcsSettings : ApplicationSettingsBase
+    public sealed class OcsSettings : UserSettingsBase
     {
         public static OcsSettings Default { get; } = (OcsSettings)Synchronized(new OcsSettings());
 

@@ -19,7 +19,7 @@ namespace Rallano.IDS.Services
     {
         protected static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
-        protected readonly DbClient _dbClient;
+        private readonly Lazy<DbClient> _lazyDbClient = new Lazy<DbClient>(() => new DbClient());
         protected readonly RedisConnection _redisConnection;
         protected readonly SocketConnection _socketClient;
         protected readonly GeneralSettingsBase _generalSettings;
@@ -39,8 +39,12 @@ namespace Rallano.IDS.Services
             _redisConnection = redisConnection;
             _socketClient = socketConnection;
             _generalSettings = generalSettings;
-            _dbClient = new DbClient();
         }
+
+        /// <summary>
+        /// The config database, opened on first use.
+        /// </summary>
+        protected DbClient _dbClient => _lazyDbClient.Value;
 
         /// <summary>
         /// Joins the handlers and starts the connections, once; later calls do nothing.
@@ -99,7 +103,7 @@ namespace Rallano.IDS.Services
             }
             _socketClient.Disconnect();
             _redisConnection.Close();
-            _dbClient.Dispose();
+            if (_lazyDbClient.IsValueCreated) _dbClient.Dispose();
         }
     }
 }
