@@ -46,6 +46,7 @@ namespace SocketIOSharp.Client
     public class SocketIOClient : IDisposable
     {
         private readonly Upstream.SocketIO _socket;
+        private bool _closed;
 
         public SocketIOClient(SocketIOClientOption option)
         {
@@ -54,7 +55,12 @@ namespace SocketIOSharp.Client
                 Query = option.Query.ToList(),
                 Reconnection = false
             });
-            _socket.OnConnected += (s, e) => ReadyState = EngineIOReadyState.OPEN;
+            _socket.OnConnected += (s, e) =>
+            {
+                // A connection that completes after Close is closed at once.
+                if (_closed) _socket.DisconnectAsync();
+                else ReadyState = EngineIOReadyState.OPEN;
+            };
             _socket.OnDisconnected += (s, e) => ReadyState = EngineIOReadyState.CLOSED;
             _socket.OnError += (s, e) => ReadyState = EngineIOReadyState.CLOSED;
         }
@@ -95,11 +101,16 @@ namespace SocketIOSharp.Client
 
         public void Close()
         {
+            _closed = true;
             ReadyState = EngineIOReadyState.CLOSING;
-            _socket.DisconnectAsync().Wait();
+            if (_socket.Connected) _socket.DisconnectAsync().Wait();
             ReadyState = EngineIOReadyState.CLOSED;
         }
 
-        public void Dispose() => _socket.Dispose();
+        /// <summary>The package's client can be disposed only once it has connected.</summary>
+        public void Dispose()
+        {
+            if (_socket.Connected) _socket.Dispose();
+        }
     }
 }

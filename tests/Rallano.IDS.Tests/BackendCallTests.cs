@@ -50,6 +50,8 @@ namespace Rallano.IDS.Tests
             connection.OnFail += (sender, e) => failure = (Exception)sender;
             Assert.NotEmpty(new AuthorizationManager(UserTypeEnum.Admin, Backend.Url).GetToken());
             Backend.RevokeTokens();
+            // The socket's kept token is revoked too; the socket renews none.
+            new AuthorizationManager(UserTypeEnum.User, Backend.Url).ResetToken();
 
             var reply = connection.Get<object>(HttpMethod.Get, Backend.Url, Constants.BackendActions.Ping);
 
