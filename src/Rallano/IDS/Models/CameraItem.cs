@@ -17,7 +17,7 @@ namespace Rallano.IDS.Models
         public string BindingId { get; set; }
 
         /// <summary>
-        /// The camera's stream on the ONVIF bridge.
+        /// The camera's stream on the ONVIF bridge, as the analytics service reads it.
         /// </summary>
         public string RtspSource =>
             $"rtsp://{GlobalSettings.Default.OnvifBridgeUserName}:{GlobalSettings.Default.OnvifBridgeUserPassword}@{GlobalSettings.Default.OnvifBridgeIp}:554/live/{Id.ObjectId}";

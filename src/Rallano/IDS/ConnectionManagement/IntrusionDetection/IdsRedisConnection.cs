@@ -26,7 +26,7 @@ namespace Rallano.IDS.ConnectionManagement.IntrusionDetection
                     BuildingId = set.Value.BuildingId(),
                     CameraName = set.Value.Camera.Name,
                     CameraId = set.Key.ObjectId.ToString(),
-                    CameraURL = $"rtsp://{GlobalSettings.Default.OnvifBridgeUserName}:{GlobalSettings.Default.OnvifBridgeUserPassword}@{GlobalSettings.Default.OnvifBridgeIp}:554/live/{set.Key.ObjectId}"
+                    CameraURL = set.Value.Camera.RtspSource
                 };
                 // Only the area mask is sent; intrusion detection uses no counting line.
                 foreach (var p in set.Value.MaskBox)

@@ -44,7 +44,7 @@ namespace Rallano.IDS.ConnectionManagement.OccupancyCounting
                     BuildingId = set.Value.BuildingId(),
                     CameraName = set.Value.Camera.Name,
                     CameraId = set.Key.ObjectId.ToString(),
-                    CameraURL = $"rtsp://{GlobalSettings.Default.OnvifBridgeUserName}:{GlobalSettings.Default.OnvifBridgeUserPassword}@{GlobalSettings.Default.OnvifBridgeIp}:554/live/{set.Key.ObjectId}"
+                    CameraURL = set.Value.Camera.RtspSource
                 };
 
                 // MaskLine supplies the counting line and MaskBox the area mask; the two map to
