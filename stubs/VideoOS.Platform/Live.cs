@@ -15,14 +15,9 @@ namespace VideoOS.Platform.Util.AdaptiveStreaming
     public class StreamSelectionParams
     {
         public StreamSelectionType StreamSelectionType { get; set; }
-        public int Width { get; private set; }
-        public int Height { get; private set; }
 
-        public void SetStreamAdaptiveResolution(int width, int height)
-        {
-            Width = width;
-            Height = height;
-        }
+        /// <summary>The source's own Width and Height give the frame size here.</summary>
+        public void SetStreamAdaptiveResolution(int width, int height) { }
     }
 }
 
