@@ -21,4 +21,5 @@ for port in 6379 8080; do
   done
 done
 
-dotnet test
+dotnet build
+dotnet test --no-build

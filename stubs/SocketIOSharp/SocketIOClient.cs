@@ -21,7 +21,6 @@ namespace SocketIOSharp.Common
     {
         public const string CONNECTION = "connection";
         public const string DISCONNECT = "disconnect";
-        public const string ERROR = "error";
     }
 }
 
@@ -67,7 +66,7 @@ namespace SocketIOSharp.Client
 
         public EngineIOReadyState ReadyState { get; private set; } = EngineIOReadyState.CLOSED;
 
-        /// <summary>A connection event: CONNECTION, DISCONNECT or ERROR.</summary>
+        /// <summary>A connection event: CONNECTION or DISCONNECT.</summary>
         public void On(string eventName, Action callback)
         {
             switch (eventName)
@@ -77,9 +76,6 @@ namespace SocketIOSharp.Client
                     break;
                 case Common.SocketIOEvent.DISCONNECT:
                     _socket.OnDisconnected += (s, e) => callback();
-                    break;
-                case Common.SocketIOEvent.ERROR:
-                    _socket.OnError += (s, e) => callback();
                     break;
                 default:
                     _socket.On(eventName, response => callback());

@@ -1,7 +1,6 @@
-// Stand-in of the VMS Configuration API (VideoOS.ConfigurationAPI): the site's configuration items,
-// held in memory by path. Items are declared with AddChildItem.
-using System.Collections.Generic;
-using System.Linq;
+// Stand-in of the VMS Configuration API (VideoOS.ConfigurationAPI): the stand-in site's configuration,
+// which is empty, so GetChildItems finds no items. Only code that nothing starts reads it:
+// SdkUtils.CameraListForUser, StreamingConfigs and the earlier version's MotionDetectionConfigs.
 
 namespace VideoOS.ConfigurationAPI
 {
@@ -27,21 +26,6 @@ namespace VideoOS.ConfigurationAPI
 
     public class ConfigurationService : IConfigurationService
     {
-        private static readonly Dictionary<string, List<ConfigurationItem>> Children = new Dictionary<string, List<ConfigurationItem>>();
-
-        public static ConfigurationItem AddChildItem(string parentPath, ConfigurationItem item)
-        {
-            lock (Children)
-            {
-                if (!Children.ContainsKey(parentPath)) Children[parentPath] = new List<ConfigurationItem>();
-                Children[parentPath].Add(item);
-            }
-            return item;
-        }
-
-        public ConfigurationItem[] GetChildItems(string path)
-        {
-            lock (Children) return Children.TryGetValue(path, out var items) ? items.ToArray() : new ConfigurationItem[0];
-        }
+        public ConfigurationItem[] GetChildItems(string path) => new ConfigurationItem[0];
     }
 }

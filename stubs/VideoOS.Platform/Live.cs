@@ -1,6 +1,5 @@
 // Stand-in of the SDK's live JPEG source (VideoOS.Platform.Live): after Init it raises LiveContentEvent
-// with its camera's JPEG frame (Item.Frame, or a blank frame of the asked size) at the FPS asked,
-// until Close.
+// with a blank JPEG frame of the asked size at the FPS asked, until Close.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -68,7 +67,6 @@ namespace VideoOS.Platform.Live
 
         private byte[] Frame()
         {
-            if (Item.Frame != null) return Item.Frame;
             using (var bitmap = new Bitmap(Width, Height))
             using (var stream = new MemoryStream())
             {

@@ -13,11 +13,11 @@ namespace VideoOS.Platform
 {
     public enum HasChildren { No, Yes }
 
-    public enum FolderType { No, SystemDefined, UserDefined }
+    public enum FolderType { No, UserDefined }
 
     public static class Kind
     {
-        public static readonly Guid Camera = new Guid("5135BA21-F1DC-4321-806A-6CE2017343C0");
+        public static readonly Guid Camera = new Guid("F7445CFC-BAAA-4943-ADBC-3B7E9E609161");
     }
 
     public class ServerId
@@ -60,10 +60,8 @@ namespace VideoOS.Platform
 
         public FQID FQID { get; }
         public string Name { get; set; }
-        /// <summary>What the site reports; a camera item of this site reports Yes.</summary>
+        /// <summary>What the site reports: No unless set; whoever declares a camera sets Yes.</summary>
         public HasChildren HasChildren { get; set; }
-        /// <summary>The JPEG frame this camera's live sources deliver; null gives a blank frame.</summary>
-        public byte[] Frame { get; set; }
 
         public Item AddChild(Item child)
         {
@@ -144,10 +142,8 @@ namespace VideoOS.Platform
         public abstract Guid Id { get; }
         public abstract string Name { get; }
         public virtual string Manufacturer => string.Empty;
-        public virtual string VersionString => "1.0.0.0";
         public abstract void Init();
         public abstract void Close();
-        public virtual List<ViewItemPlugin> ViewItemPlugins => new List<ViewItemPlugin>();
         public virtual List<WorkSpacePlugin> WorkSpacePlugins => new List<WorkSpacePlugin>();
         public virtual List<SettingsPanelPlugin> SettingsPanelPlugins => new List<SettingsPanelPlugin>();
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Rallano.IDS.ConnectionManagement.IntrusionDetection;
+using Rallano.IDS.ConnectionManagement.OccupancyCounting;
 using Rallano.IDS.SettingsManagement;
 using Rallano.IDS.SettingsManagement.IntrusionDetection;
 using Rallano.IDS.SettingsManagement.OccupancyCounting;
@@ -78,8 +79,8 @@ namespace Rallano.IDS.Tests
         [Fact]
         public void TheOcsWindowLoadsTheSavedThresholdsAndSavesItsOwn()
         {
-            var settings = new OccupancyCountingGeneralSettings();
-            var window = new OcsGeneralSettingsViewModel(new RedisServerConnectionViewModel(new IdsRedisConnection(), settings),
+            var settings = SettingsManager.OcsGeneralSettings;
+            var window = new OcsGeneralSettingsViewModel(new RedisServerConnectionViewModel(new OcsRedisConnection(), settings),
                                                          new WebServiceServerConnectionViewModel(settings), settings);
             var warning = OcsSettings.Default.WarningThreshold;
             Assert.Equal(warning, window.WarningThreshold);
