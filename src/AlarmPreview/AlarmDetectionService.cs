@@ -176,10 +176,14 @@ namespace AlarmPreview
                         Logger.Info("ProcessDetectedMotion: start processing for image: " + frameImagePath);
                         // Derives the mask path from the frame path, e.g.
                         // ".../frame_<timestamp>.jpeg" becomes ".../mask_<timestamp>.png".
-                        var maskPath = frameImagePath.Replace("frame", "mask").Replace("jpeg", "png");
+                        var maskPath = Path.Combine(Path.GetDirectoryName(frameImagePath),
+                            Path.GetFileName(frameImagePath).Replace("frame", "mask").Replace("jpeg", "png"));
                         var mask = _motionDetectionConfigs.Mask(source.Item.FQID.ObjectId.ToString(), maskPath);
 
-                        var detections = _webClient.DetectObjectsWithMask(args.LiveContent.Content, mask);
+                        List<Rallano.IDS.Models.WebService.Detection> detections;
+                        // Held while the call runs, so UpdateWebClient cannot dispose the client in use.
+                        lock (_webClient)
+                            detections = _webClient.DetectObjectsWithMask(args.LiveContent.Content, mask);
                         Logger.Info($"ProcessDetectedMotion: found {detections.Count} detections on image {frameImagePath}");
                         if (detections.Count > 0)
                         {
@@ -220,8 +224,6 @@ namespace AlarmPreview
                                 AddDetectionToDB(detection, frameImagePath, source.Item);
                             }
                         }
-
-                        args.LiveContent.Dispose();
                     }
                 }
             }
@@ -232,18 +234,24 @@ namespace AlarmPreview
                                                 System.Windows.MessageBoxButton.OK,
                                                 System.Windows.MessageBoxImage.Error);
             }
+            finally
+            {
+                (e as LiveContentEventArgs)?.LiveContent?.Dispose();
+            }
         }
 
         /// <summary>
-        /// Empty input throws instead of reaching Image.FromStream.
+        /// Empty input throws instead of reaching Image.FromStream. The decoded image is copied into
+        /// a bitmap of its own, which outlives the stream.
         /// </summary>
         private Image ImageFromBytes(byte[] imageBytes)
         {
             if (imageBytes.Length == 0)
                 throw new Exception("length of image bytes is 0");
             using (var memoryStream = new MemoryStream(imageBytes))
+            using (var image = Image.FromStream(memoryStream))
             {
-                return Image.FromStream(memoryStream);
+                return new Bitmap(image);
             }
         }
 
@@ -354,6 +362,8 @@ namespace AlarmPreview
         /// </summary>
         private void InitJpegSource(Item item)
         {
+            // A source still open from an earlier "Motion Detected" is freed first.
+            FreeJpegSource(item);
             var jpegLiveSource = new JPEGLiveSource(item);
             jpegLiveSource.Width = 1280;
             jpegLiveSource.Height = 720;

@@ -111,7 +111,7 @@ namespace Rallano.IDS.Tests
         }
 
         [Fact]
-        public void CameraListFindsCamerasInsideFolders()
+        public void CameraListsFindCamerasInsideFoldersOnceEach()
         {
             Configuration.Instance.Clear();
             var building = Configuration.Instance.AddItem(Camera("Building", FolderType.UserDefined));
@@ -120,9 +120,12 @@ namespace Rallano.IDS.Tests
             Configuration.Instance.AddItem(Camera("Yard"));
             try
             {
-                var names = new SdkUtils().CameraList().Select(c => c.Name).OrderBy(n => n);
+                var sdkUtils = new SdkUtils();
+                sdkUtils.CameraList();
+                var names = sdkUtils.CameraList().Select(c => c.Name).OrderBy(n => n);
 
                 Assert.Equal(new[] { "Door", "Gate", "Yard" }, names);
+                Assert.Equal(names, new SdkUtils().CameraListForUser().Select(c => c.Name).OrderBy(n => n));
             }
             finally
             {

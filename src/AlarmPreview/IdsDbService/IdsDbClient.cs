@@ -28,13 +28,15 @@ namespace AlarmPreview.IdsDbService
         }
 
         /// <summary>
-        /// Saving the detection also inserts its BBox and CameraSource objects when they are new to
-        /// the context.
+        /// Saving the detection also inserts its BBox. A camera already stored under the
+        /// CameraSource's name is reused; otherwise CameraSource is inserted too.
         /// </summary>
         public void AddFrame(Detection detection)
         {
                 using (var db = new DetectionContext(_connectionString))
                 {
+                    var cameraName = detection.CameraSource.CameraName;
+                    detection.CameraSource = db.Cameras.FirstOrDefault(c => c.CameraName == cameraName) ?? detection.CameraSource;
                     db.Detections.Add(detection);
                     db.SaveChanges();
                 }

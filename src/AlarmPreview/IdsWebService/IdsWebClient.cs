@@ -142,7 +142,9 @@ namespace AlarmPreview.IdsWebService
 
                 try
                 {
-                    using (var response = _httpClient.PostAsync(_idsUrl, content).Result)
+                    // GetResult throws the TaskCanceledException of a timeout itself, not wrapped in
+                    // an AggregateException, so the catch below logs it.
+                    using (var response = _httpClient.PostAsync(_idsUrl, content).GetAwaiter().GetResult())
                         {
                             var responseString = response.Content.ReadAsStringAsync().Result;
 

@@ -103,6 +103,8 @@ namespace Rallano.IDS.AlarmControls
 
             if (anyActiveExists)
             { 
+                // No camera is selected any more, so a second remove does nothing.
+                _viewModel.SelectedCameraViewModel = null;
                 CameraInfoViewPanel.Children.Clear();
                 CameraViewPanel.Children.Clear();
                 AlarmsPanel.Children.Clear();

@@ -134,9 +134,11 @@ namespace Rallano.IDS.AlarmControls
 						alarmView.VM.AddAlarm(alarm);
 					}
 
-					// Indexed by the full FQID, unlike the ObjectId matches above. An alarm from a
-					// source with no entry throws KeyNotFoundException here.
-					_cameraMetadataInfoControlsDictionary[alarm.SourceFQID].NewAlertsCount += 1;
+					// Keyed by the matched camera's own FQID; an alarm of an unlisted source counts
+					// nowhere.
+					if (camera != null) {
+						_cameraMetadataInfoControlsDictionary[camera.Camera.Id].NewAlertsCount += 1;
+					}
 				});
 			}
 		}

@@ -25,9 +25,9 @@ namespace Rallano.IDS.AlarmManagement
             using (Graphics graphics = Graphics.FromImage(_image))
             {
                 Color color = Color.FromArgb(255, Color.Red);
-                SolidBrush solidBrush = new SolidBrush(color);
-                Pen pen = new Pen(solidBrush, 3);
-                graphics.DrawRectangle(pen, rect);
+                using (SolidBrush solidBrush = new SolidBrush(color))
+                using (Pen pen = new Pen(solidBrush, 3))
+                    graphics.DrawRectangle(pen, rect);
             }
 
             return this;
@@ -50,9 +50,12 @@ namespace Rallano.IDS.AlarmManagement
                 // 50-65-4 is below 0, so it overlaps the top of the box at Y=50 instead.
                 int captionY = _prevRect.Y - captionHeight - 4 > 0 ? _prevRect.Y - captionHeight - 4 : _prevRect.Y;
                 Rectangle captionRect = new Rectangle(captionX, captionY, captionWidth, captionHeight);
-                SolidBrush solidBrush = new SolidBrush(Color.FromArgb(255, Color.Red));
-                graphics.FillRectangles(solidBrush, new RectangleF[] { captionRect });
-                graphics.DrawString(caption, new Font("Tahoma", 25), Brushes.Black, captionRect);
+                using (SolidBrush solidBrush = new SolidBrush(Color.FromArgb(255, Color.Red)))
+                using (Font font = new Font("Tahoma", 25))
+                {
+                    graphics.FillRectangles(solidBrush, new RectangleF[] { captionRect });
+                    graphics.DrawString(caption, font, Brushes.Black, captionRect);
+                }
             }
 
             return this;

@@ -11,12 +11,13 @@ namespace Rallano.IDS.AlarmManagement
     public class SdkUtils
     {
         /// <summary>
-        /// Accumulates across calls; calling CameraList repeatedly appends the same cameras again.
+        /// Filled anew by each CameraList call.
         /// </summary>
         private List<Item> _cameras = new List<Item>();
 
         public List<Item> CameraList()
         {
+            _cameras = new List<Item>();
             var items = Configuration.Instance.GetItemsByKind(Kind.Camera);
             CollectCameras(items);
             return _cameras;
@@ -93,8 +94,8 @@ namespace Rallano.IDS.AlarmManagement
         }
 
         /// <summary>
-        /// Walks the rule folder tree five levels deep into a local list. The method still returns
-        /// the cached _cameras list, which is empty unless CameraList has already run.
+        /// Walks the rule folder tree five levels deep into a local list, then returns the cameras
+        /// of the site as the logged-in user sees them, read anew by CameraList.
         /// </summary>
         public List<Item> CameraListForUser()
         {
@@ -128,7 +129,7 @@ namespace Rallano.IDS.AlarmManagement
                 }
             }
 
-            return _cameras;
+            return CameraList();
         }
     }
 }

@@ -10,8 +10,8 @@ using RtspClientSharp;
 namespace Rallano.IDS.ConnectionManagement
 {
     /// <summary>
-    /// Probes camera RTSP sources one at a time and keeps a running count of those that delivered
-    /// video.
+    /// Probes each camera's RTSP source on a task of its own and keeps a running count of those that
+    /// delivered video.
     /// </summary>
     public class RtspConnection
     {
@@ -25,7 +25,7 @@ namespace Rallano.IDS.ConnectionManagement
                 // The count rises only when video data arrives; a source that connects but sends
                 // no NAL units within the wait is not counted.
                 if (CheckOne(camera.RtspSource))
-                    _checkedCamerasCount++;
+                    Interlocked.Increment(ref _checkedCamerasCount);
                 // The event is raised on the WPF dispatcher thread, so handlers may touch UI
                 // objects; this requires Application.Current to exist.
                 Application.Current.Dispatcher.Invoke(() =>

@@ -140,10 +140,11 @@ namespace Rallano.IDS.AlarmControls.OccupancyCounting
         {
             if (sender is Models.DTOs.OccupancyCounting.HeatMapData heatMapData)
             {
-                // Matches on the camera's object id as a string; if no camera matches, cameraFqid
-                // is null and the dictionary lookup below throws.
+                // Matches on the camera's object id as a string; a heat map of a camera with no
+                // live view here is ignored.
                 var camera = _cameraItemsList.FirstOrDefault(c => c.FQID.ObjectId.ToString() == heatMapData.CameraId);
                 var cameraFqid = camera?.FQID;
+                if (cameraFqid == null || !_liveViewControlsDictionary.ContainsKey(cameraFqid)) return;
 
                 // Invoke runs synchronously on the UI thread because the live view control is a
                 // WPF object.

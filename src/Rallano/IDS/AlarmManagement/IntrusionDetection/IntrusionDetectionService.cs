@@ -223,6 +223,8 @@ namespace Rallano.IDS.AlarmManagement.IntrusionDetection
                         EnvironmentManager.Instance.SendMessage(message);
                         Logger.Info("IDS: alarm data sent to event server " + alm.EventHeader.Message);
                     }
+
+                    image.Dispose();
                 }
             }
             catch (Exception ex)

@@ -55,8 +55,7 @@ namespace Rallano.IDS.AlarmManagement.OccupancyCounting
                 foreach (var item in SettingsManager.OcsSettings)
                 {
                     // Every configured camera starts at the configured starting point. Cameras
-                    // added to the settings later get no entry here, and indexing them in the
-                    // alarm handler would throw.
+                    // added to the settings later start there at their first alarm.
                     _countDict[item.Key] = SettingsManager.OcsGeneralSettings.StartingPoint;
                 }
             }
@@ -115,6 +114,9 @@ namespace Rallano.IDS.AlarmManagement.OccupancyCounting
             // The config is sent with PUT to the backend camera id, while the screenshot above was
             // fetched by binding id. Both must be set first, which UpdateBackendCameraId does.
             urlActions = Constants.BackendActions.Camera + "/" + camera.BackendCameraId;
+
+            img.Dispose();
+            response.Dispose();
 
             connection.Post<ApiResponseModel<AddCameraPayload>>(request, host, urlActions, HttpMethod.Put,
                                                     true, UserTypeEnum.Admin);
@@ -200,6 +202,8 @@ namespace Rallano.IDS.AlarmManagement.OccupancyCounting
 
                     // Counts build up across alarms and go back to the starting point only when
                     // the socket config changes.
+                    if (!_countDict.ContainsKey(camera.Camera.Id))
+                        _countDict[camera.Camera.Id] = SettingsManager.OcsGeneralSettings.StartingPoint;
                     _countDict[camera.Camera.Id] += alarm.Counter;
 
                     // Every alarm at or above the threshold raises a new event-server alarm, not

@@ -56,7 +56,8 @@ namespace Rallano.IDS.ConnectionManagement.Redis
                 // of the data it announces.
                 rdb.SetAsync(configKey, config.ConvertToString())
                     .GetAwaiter().GetResult();
-                rdb.PublishAsync(_notificationChannel, "{ \"message\": \"loaded\", \"type\": 0, \"data\": { } }");
+                rdb.PublishAsync(_notificationChannel, "{ \"message\": \"loaded\", \"type\": 0, \"data\": { } }")
+                    .GetAwaiter().GetResult();
             }
             return this;
         }
@@ -64,7 +65,8 @@ namespace Rallano.IDS.ConnectionManagement.Redis
         {
             using (var rdb = RedisBoost.RedisClient.ConnectAsync(_host, _port).Result)
             {
-                rdb.PublishAsync(_notificationChannel, "{ \"message\": \"loaded\", \"type\": 0, \"data\": { } }");
+                rdb.PublishAsync(_notificationChannel, "{ \"message\": \"loaded\", \"type\": 0, \"data\": { } }")
+                    .GetAwaiter().GetResult();
             }
         }
     }

@@ -77,9 +77,11 @@ namespace Rallano.IDS.ConnectionManagement.Socket
                 {
                     _token = authorizationManager.Value.GetToken();
 
-                    // Without a token no connection is attempted and no error is raised.
+                    // Without a token no connection is attempted and no error is raised. The
+                    // closing or closed client is released before a new one replaces it.
                     if (!string.IsNullOrEmpty(_token))
                     {
+                        Disconnect();
                         ConnectToSocket();
                     }
                 }
@@ -108,7 +110,9 @@ namespace Rallano.IDS.ConnectionManagement.Socket
                     Dictionary<string, string> query = new Dictionary<string, string>() { { "token", _token } };
                     var options = new SocketIOClientOption(EngineIOSharp.Common.Enum.EngineIOScheme.http,
                             _socketHost, _socketPort, query: query);
-                    // Replaces _client without closing any earlier instance.
+                    // Closes any earlier instance before replacing _client; the next Disconnect
+                    // closes the test client.
+                    Disconnect();
                     _client = new SocketIOClient(options);
                     _client.On(SocketIOEvent.CONNECTION, () => {
                         connected = true;

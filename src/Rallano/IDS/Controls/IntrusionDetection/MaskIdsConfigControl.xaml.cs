@@ -234,8 +234,8 @@ namespace Rallano.IDS.Controls.IntrusionDetection
 
             foreach (var ooi in _ooiList)
                 ObjectSelectionCombo.Items.Add(ooi);
-            // Setting SelectedIndex raises OnObjectSelected, which writes the type back to the
-            // settings.
+            // Setting SelectedIndex raises OnObjectSelected, which takes the saved type as the
+            // current choice.
             SetObjectOfInterestSelectedItem();
         }
 
@@ -313,6 +313,7 @@ namespace Rallano.IDS.Controls.IntrusionDetection
             }
 
             _idsSettinigs.MaskBox = MaskPoints();
+            _idsSettinigs.ObjectType = _selectedObjectType;
             _idsSettinigs.InvokeSettingsChanged();
 
             BackToMainRequested?.Invoke(this, EventArgs.Empty);
@@ -321,10 +322,9 @@ namespace Rallano.IDS.Controls.IntrusionDetection
         private void OnObjectSelected(object sender, SelectionChangedEventArgs e)
         {
             ObjectClass = (sender as ComboBox).SelectedItem as string;
+            // The choice reaches the settings only on Save, so SetSavedState can restore the
+            // saved one.
             _selectedObjectType = StringToObjectType(ObjectClass);
-            // The choice is written to the settings object at once, but only Save raises
-            // InvokeSettingsChanged.
-            _idsSettinigs.ObjectType = _selectedObjectType;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -400,9 +400,9 @@ namespace Rallano.IDS.Controls.OccupancyCounting
 
         private void OnSaveClicked(object sender, RoutedEventArgs e)
         {
-            // Both a box and a line must be present. A half-drawn line is on the canvas too, so it
-            // passes this check.
-            if (!_canvas.Children.Contains(_polygon) || !_canvas.Children.Contains(_line))
+            // Both a box and a finished line must be present. A half-drawn line is on the canvas
+            // too, with its first point still pending.
+            if (!_canvas.Children.Contains(_polygon) || !_canvas.Children.Contains(_line) || _linePolylinePoints.Count != 0)
             {
                 MessageBox.Show(
                     "Can't save without a square or line",

@@ -70,6 +70,8 @@ namespace Rallano.IDS.Controls.Shared
 
         private void OnWindowClosed(object sender, EventArgs e)
         {
+            // The closed window gives up the picker, so the next window can host it.
+            _selectionWindow.Content = null;
             _selectionWindow = null;
         }
 

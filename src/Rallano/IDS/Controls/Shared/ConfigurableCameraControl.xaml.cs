@@ -98,6 +98,8 @@ namespace Rallano.IDS.Controls.Shared {
 		private void OnSettingsWindowClosed(object sender, EventArgs e) {
 			this._camConfigView.SetSavedState();
 
+			// The closed window gives up the view, so the next window can host it.
+			this._settingsWindow.Content = null;
 			this._settingsWindow = null;
 		}
 
@@ -139,8 +141,10 @@ namespace Rallano.IDS.Controls.Shared {
 
 				if (a.LiveContent != null) {
 					if (a.LiveContent.Content.Length > 0) {
-						using (var ms = new MemoryStream(a.LiveContent.Content)) {
-							this.InitCameraConfigurationView(Image.FromStream(ms));
+						// A bitmap copy, since the decoded image needs its stream for as long as it lives.
+						using (var ms = new MemoryStream(a.LiveContent.Content))
+						using (var image = Image.FromStream(ms)) {
+							this.InitCameraConfigurationView(new System.Drawing.Bitmap(image));
 						}
 					}
 				}

@@ -64,7 +64,8 @@ namespace Rallano.IDS.Controls.Shared {
 
 		/// <summary>
 		/// Opens a new window on every click, with no reference kept. Its minimum size comes from
-		/// the view's MinHeight and MinWidth.
+		/// the view's MinHeight and MinWidth. On closing, the window gives up the view, so the next
+		/// window can host it.
 		/// </summary>
 		private void OnEventClicked(object sender, MouseButtonEventArgs e) {
 			Window eventDataWindow = new Window {
@@ -74,6 +75,7 @@ namespace Rallano.IDS.Controls.Shared {
 				MinWidth = this._eventDataView.MinWidth
 			};
 			eventDataWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+			eventDataWindow.Closed += (s, a) => eventDataWindow.Content = null;
 			eventDataWindow.Show();
 		}
 

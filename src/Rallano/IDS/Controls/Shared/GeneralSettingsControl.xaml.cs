@@ -60,10 +60,12 @@ namespace Rallano.IDS.Controls.Shared {
 
 		/// <summary>
 		/// Runs on every close, whether saved or cancelled. The hosted view must implement
-		/// IDefaultState or this cast throws.
+		/// IDefaultState or this cast throws. The closed window then gives up the view, so the next
+		/// window can host it.
 		/// </summary>
 		private void OnWindowClosed(object sender, System.EventArgs e) {
 			((IDefaultState)this._window.Content).SetDefaultState();
+			this._window.Content = null;
 		}
 	}
 }

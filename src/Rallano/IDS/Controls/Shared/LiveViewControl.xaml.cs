@@ -246,7 +246,12 @@ namespace Rallano.IDS.Controls.Shared
 
         public override void Close()
         {
-            // The viewer is disconnected and disposed before base.Close runs.
+            // The camera's settings outlive this control, so its handler is removed. The viewer is
+            // disconnected and disposed before base.Close runs.
+            if (_category == CategoryEnum.IDS)
+                SettingsManager.GetIdsSettingByCamId(_cameraId.ObjectId.ToString()).SettingsChanged -= SettingsChanged;
+            if (_category == CategoryEnum.OCS)
+                SettingsManager.GetOcsSettingByCamId(_cameraId.ObjectId.ToString()).SettingsChanged -= SettingsChanged;
             _imageViewerControl.Disconnect();
             _imageViewerControl.Dispose();
 

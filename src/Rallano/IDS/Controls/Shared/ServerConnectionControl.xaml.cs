@@ -17,7 +17,7 @@ namespace Rallano.IDS.Controls.Shared
         public ServerConnectionControl(ServerConnectionViewModelBase viewModel)
         {
             InitializeComponent();
-            if (string.IsNullOrEmpty(viewModel.ServerHost) || string.IsNullOrEmpty(viewModel.ServerHost))
+            if (string.IsNullOrEmpty(viewModel.ServerHost) || viewModel.ServerPort == 0)
                 TestConnectionButton.IsEnabled = false;
 
             _viewModel = viewModel;

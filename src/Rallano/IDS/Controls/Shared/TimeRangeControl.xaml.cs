@@ -15,18 +15,17 @@ namespace Rallano.IDS.Controls.Shared
 
         private int _startTime;
         /// <summary>
-        /// The slider gives whole hours from 0 to 24. Values above 12 become PM minus 12: 13 gives
-        /// "1 PM", 12 gives "12 AM", 0 gives "0 AM", and 24 gives "12 PM".
+        /// The slider gives whole hours from 0 to 24, shown on the 12-hour clock: 0 and 24 give
+        /// "12 AM", 12 gives "12 PM", and 13 gives "1 PM".
         /// </summary>
         public int StartTime {
             get => _startTime; set {
-                // The field starts at 0, so setting 0 returns here and StartTimeStr stays null
-                // until another hour is chosen.
+                // The field starts at 0, whose label StartTimeStr starts with.
                 if (value == _startTime) return;
                 _startTime = value;
-                if (value > 12)
-                { StartTimeStr = $"{value - 12} PM"; }
-                else { StartTimeStr = $"{value} AM"; }
+                if (value >= 12 && value < 24)
+                { StartTimeStr = $"{(value == 12 ? 12 : value - 12)} PM"; }
+                else { StartTimeStr = $"{(value % 24 == 0 ? 12 : value)} AM"; }
                 OnPropertyChanged();
             }
         }
@@ -41,14 +40,14 @@ namespace Rallano.IDS.Controls.Shared
             {
                 if (value == _endTime) return;
                 _endTime = value;
-                if (value > 12)
-                { EndTimeStr = $"{value - 12} PM"; }
-                else { EndTimeStr = $"{value} AM"; }
+                if (value >= 12 && value < 24)
+                { EndTimeStr = $"{(value == 12 ? 12 : value - 12)} PM"; }
+                else { EndTimeStr = $"{(value % 24 == 0 ? 12 : value)} AM"; }
                 OnPropertyChanged();
             }
         }
 
-        private string _startTimeStr;
+        private string _startTimeStr = "12 AM";
         public string StartTimeStr
         {
             get => _startTimeStr;
@@ -60,7 +59,7 @@ namespace Rallano.IDS.Controls.Shared
             }
         }
 
-        private string _endTimeStr;
+        private string _endTimeStr = "12 AM";
         public string EndTimeStr
         {
             get => _endTimeStr;
