@@ -241,18 +241,14 @@ namespace AlarmPreview
         }
 
         /// <summary>
-        /// Empty input throws instead of reaching Image.FromStream. The decoded image is copied into
-        /// a bitmap of its own, which outlives the stream.
+        /// Empty input throws instead of reaching Image.FromStream. The image is a bitmap of its
+        /// own, which outlives the decoding stream.
         /// </summary>
         private Image ImageFromBytes(byte[] imageBytes)
         {
             if (imageBytes.Length == 0)
                 throw new Exception("length of image bytes is 0");
-            using (var memoryStream = new MemoryStream(imageBytes))
-            using (var image = Image.FromStream(memoryStream))
-            {
-                return new Bitmap(image);
-            }
+            return Rallano.IDS.Helpers.ImageHelper.ImageFromBytes(imageBytes);
         }
 
         private byte[] DemaskImage(byte[] imageBytes, byte[] maskBytes)

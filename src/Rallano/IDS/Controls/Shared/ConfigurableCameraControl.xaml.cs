@@ -141,11 +141,8 @@ namespace Rallano.IDS.Controls.Shared {
 
 				if (a.LiveContent != null) {
 					if (a.LiveContent.Content.Length > 0) {
-						// A bitmap copy, since the decoded image needs its stream for as long as it lives.
-						using (var ms = new MemoryStream(a.LiveContent.Content))
-						using (var image = Image.FromStream(ms)) {
-							this.InitCameraConfigurationView(new System.Drawing.Bitmap(image));
-						}
+						// A bitmap of its own, which outlives the decoding stream.
+						this.InitCameraConfigurationView(Helpers.ImageHelper.ImageFromBytes(a.LiveContent.Content));
 					}
 				}
 			}
